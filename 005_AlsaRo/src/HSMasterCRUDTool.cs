@@ -1,0 +1,48 @@
+using MelbeRa;
+using MelbeRa.PropertyTypes;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace AlsaRo
+{
+    public class HSMasterCRUDTool
+    {
+
+        private static readonly HSMasterCRUDTool INSTANCE = new HSMasterCRUDTool();
+
+        public void CreateProperty(MetadataProperty property)
+        {
+            property.GetBRARATECTool().CreateProperty(property);
+        }
+
+        public void DeleteProperty(MetadataProperty property)
+        {
+            property.GetBRARATECTool().DeleteProperty(property);
+        }
+
+        public MetadataProperty[] MetadataProperties(string filePath)
+        {
+
+            var attributes = MetadataPropertyExtenstions.AttributeCRUDTool.MetadataProperties(filePath);
+            var labels = MetadataPropertyExtenstions.LabelCRUDTool.MetadataProperties(filePath);
+
+            List<MetadataProperty> props = new List<MetadataProperty>(attributes);
+
+            props.AddRange(labels);
+
+            return props.ToArray();
+        }
+
+        public void UpdateProperty(MetadataProperty property, string filePath)
+        {
+
+            property.GetBRARATECTool().UpdateProperty(property, filePath);
+
+        }
+
+        public static HSMasterCRUDTool getInstance()
+        {
+            return INSTANCE;
+        }
+    }
+}

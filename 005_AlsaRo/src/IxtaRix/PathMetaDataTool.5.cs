@@ -1,0 +1,75 @@
+using MelbeRa;
+using MelbeRa.PropertyTypes;
+using AlsaRo.v2;
+using Newtonsoft.Json.Linq;
+using Serilog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace AlsaRo.IxtaRix
+{
+    public partial class PathMetaDataTool
+    {
+        public ColorAttributeProperty GetUpdateColorAttribute(
+            List<KeyValuePair<int, IHSValue>> colors,
+            List<KeyValuePair<int, IHSValue>> maskedColors,
+            string path)
+        {
+            var colorRules = string.Join(
+                ";",
+               colors.Select(x =>
+               string.Format("COLOR_LOOKUP({0}), {1}", x.Key, x.Value.ValueAsString())));
+
+            var maskedColorRules = string.Join(
+                ";",
+                maskedColors.Select(x =>
+                                string.Format("COLOR_LOOKUP({0}), {1}", x.Key, x.Value.ValueMask())));
+
+            var tableRules = $"{colorRules}; {maskedColorRules}".Trim(';', ' ');
+            var cellExpressions = $"COLORS_TABLE{{ {tableRules} }}";
+
+            dynamic expr = HstkDriver.INSTANCE.evalExpression(path, cellExpressions);
+            dynamic exprResult = this.parseColors(expr);
+
+            ColorAttributeProperty colorAttributeResult = new ColorAttributeProperty(path, exprResult);
+
+            return colorAttributeResult;
+        }
+
+        public BoolExprAttributeProperty[] parseBoolExprAttr(dynamic exprResult, string attrName, int tableIdx, string path)
+        {
+            bool? defaultCellValue = (bool?)getJson(exprResult, tableIdx, 0);
+            string defaultCellExpr = getExpression(getJson(exprResult, tableIdx, 1));
+            bool? maskedCellValue = (bool?)getJson(exprResult, tableIdx, 2);
+            string maskedCellExpr = getExpression(getJson(exprResult, tableIdx, 3));
+            bool? effectiveCellValue = (bool?)getJson(exprResult, tableIdx, 4);
+            string effectiveCellExpr = getExpression(getJson(exprResult, tableIdx, 5));
+
+            var defaultAttr = new BoolExprAttributeProperty(path, attrName, defaultCellExpr, defaultCellValue.GetValueOrDefault());
+            var maskedAttr = new BoolExprAttributeProperty(path, attrName, maskedCellExpr, maskedCellValue.GetValueOrDefault(), true);
+            var fakeEffectiveAttr = new BoolExprAttributeProperty(path, attrName, effectiveCellExpr, effectiveCellValue.GetValueOrDefault(), true);
+            var results = new BoolExprAttributeProperty[] { defaultAttr, maskedAttr, fakeEffectiveAttr };
+
+            return results;
+        }
+
+        private string getExpression(dynamic exprJson)
+        {
+            string expression = null;
+
+            var jsonExpr = exprJson as JToken;
+            if (jsonExpr.Type == JTokenType.Boolean)
+            {
+                expression = exprJson.Value ? true.ToString().ToUpper() : false.ToString().ToUpper();
+            }
+            else if (jsonExpr.Type == JTokenType.Object)
+            {
+                string exprFormat = "EXPRESSION({0})";
+                expression = string.Format(exprFormat, exprJson.EXPRESSION);
+            }
+
+            return expression;
+        }
+    }
+}
