@@ -95,7 +95,7 @@ namespace AlsaRo
 
         public override MetadataProperty[] MetadataProperties(string filePath)
         {
-            throw new NotImplementedException();
+            return GetNameSeletionList(filePath).Select(name => ReadProperty(name, filePath)).ToArray();
         }
 
         public override bool PropertyExists(string propertyName, string filePath)

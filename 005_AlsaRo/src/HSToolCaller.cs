@@ -21,7 +21,7 @@ namespace AlsaRo
 
 			Log.Information("Invoking hs.exe {0}", args);
 
-			procStartInfo.FileName = '"' + homeDir + @"\" + hsPath + '"';
+			procStartInfo.FileName = homeDir + @"\" + hsPath;
 			procStartInfo.Arguments = args ?? "";
 			procStartInfo.UseShellExecute = false;
 			procStartInfo.RedirectStandardOutput = true;

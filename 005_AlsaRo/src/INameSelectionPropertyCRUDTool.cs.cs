@@ -1,7 +1,4 @@
 using MelbeRa.PropertyTypes;
-using AlsaRo.BelbeTor;
-using AlsaRo.LanveRa;
-using AlsaRo.QualaVel;
 using Newtonsoft.Json;
 using Serilog;
 

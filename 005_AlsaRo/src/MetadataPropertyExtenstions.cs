@@ -31,7 +31,7 @@ namespace AlsaRo
 					return TagCRUDTool;
 				case METADATA_PROPERTY_TYPE.LABEL:
 					return LabelCRUDTool;
-                case METADATA_PROPERTY_TYPE.KEEP_ON_SITE:
+                case METADATA_PROPERTY_TYPE.KEEPONSITE:
                     return KeepOnSiteCRUDTool;
                 default:
                     throw new NotImplementedException();

@@ -1,6 +1,5 @@
 namespace AlsaRo.IxtaRix
 {
-    using MelbeRa.Enums;
     using MelbeRa.PropertyTypes;
     using Newtonsoft.Json;
     using System.Collections.Generic;
@@ -11,7 +10,7 @@ namespace AlsaRo.IxtaRix
     /// such as labels, keywords, tags, and keep-on-site definitions from a JSON object.
     /// These parsed values are mapped to relevant metadata property types like <see cref="LabelProperty"/>, <see cref="KeywordProperty"/>, and <see cref="TagProperty{string}"/>.
     /// </summary>
-    public class PathMetaDataTool
+    public partial class PathMetaDataTool
     {
         /// <summary>
         /// Parses a JSON object that defines labels and returns a dictionary mapping label IDs to their corresponding names.

@@ -1,5 +1,3 @@
-using AlsaRo.BRARATEC;
-using AlsaRo.DalviRio;
 using Newtonsoft.Json;
 using Serilog;
 using Serilog.Events;

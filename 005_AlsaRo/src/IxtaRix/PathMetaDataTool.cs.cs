@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using Serilog;
 using System.Dynamic;
 using Serilog.Context;
-using AlsaRo.BelbeTor;
 using MelbeRa.v2;
 using System.Reflection.Emit;
 

@@ -26,7 +26,7 @@ namespace AlsaRo.v2
         public List<T> GetAll<T>(string path, PropertyType type) where T : BaseProperty
         {
             dynamic res = executeCommand<dynamic>(path, type.GetListCommand());
-            return res.ToList();
+            return res.ToObject<List<T>>();
         }
 
         public List<T> GetAvailable<T>(string path, PropertyType type) where T : BaseProperty
@@ -41,7 +41,7 @@ namespace AlsaRo.v2
 
         public bool IsExists<T>(string path, T property) where T : BaseProperty
         {
-            throw new NotImplementedException();
+            return executeCommand<bool>(path, property.GetIsExistsCommand());
         }
 
         public void UpdateProperty<T>(string path, T property) where T : BaseProperty

@@ -9,15 +9,15 @@ namespace AlsaRo.v2.Extensions
         {
             switch (type)
             {
-                case PropertyType.Attribute:
+                case PropertyType.ATTRIBUTE:
                     return "attribute";
-                case PropertyType.Tag:
+                case PropertyType.TAG:
                     return "tag";
-                case PropertyType.Label:
+                case PropertyType.LABEL:
                     return "label";
-                case PropertyType.Keyword:
+                case PropertyType.KEYWORD:
                     return "keyword";
-                case PropertyType.KeepOnSite:
+                case PropertyType.KEEPONSITE:
                     return "keep-on-site";
                 default: throw new Exception($"Unknown property type: {type}");
             }

@@ -1,0 +1,10 @@
+namespace MelbeRa
+{
+    public interface INameSeletionMetadataProperty
+    {
+    }
+
+    public interface IAdHocMetadataProperty
+    {
+    }
+}
