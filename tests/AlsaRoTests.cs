@@ -20,7 +20,7 @@ namespace Dalvara.Tests
 
         public void Dispose() => share.Dispose();
 
-        static List<KeyValuePair<int, IHSValue>> Colors(params int[] idValuePairs) =>
+        internal static List<KeyValuePair<int, IHSValue>> Colors(params int[] idValuePairs) =>
             Enumerable.Range(0, idValuePairs.Length / 2)
                 .Select(i => new KeyValuePair<int, IHSValue>(idValuePairs[2 * i], new HSValue<int>(idValuePairs[2 * i + 1]))).ToList();
 

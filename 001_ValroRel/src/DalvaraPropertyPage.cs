@@ -7,7 +7,6 @@
  * are logged and shown in a message box.
  */
 using SharpShell.Attributes;
-using SharpShell.Interop;
 using SharpShell.SharpPropertySheet;
 using System;
 using System.Collections.Generic;
