@@ -124,6 +124,11 @@ namespace Dalvara.Tests
         [Fact]
         public void AnUnsupportedOrUnreadableVersionLoadsNothing()
         {
+            using (var old = new TestShare("1.0.0 build 1"))
+            {
+                new DalvaraIoctlDriver().isDalvaraPath(old.File, out var refused);
+                Assert.Equal("1.0.0 build 1", refused);
+            }
             foreach (var version in new[] { "1.0.0 build 1", "no version" })
             {
                 var form = Loaded(version);

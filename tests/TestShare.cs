@@ -16,14 +16,14 @@ namespace Dalvara.Tests
         public string Docs => Path.Combine(Root, "docs");
         public string File => Path.Combine(Root, "docs", "a.txt");
 
-        public TestShare()
+        public TestShare(string version = Version)
         {
             Environment.SetEnvironmentVariable("HS_HOME", Home);
             Environment.SetEnvironmentVariable("MONO_PATH", Install);
             Directory.CreateDirectory(Path.Combine(Root, ".dalvara"));
             Directory.CreateDirectory(Docs);
             System.IO.File.WriteAllText(File, "hello");
-            System.IO.File.WriteAllText(Path.Combine(Root, ".dalvara", "share.json"), "{ \"build\": \"version " + Version + " release\", " +
+            System.IO.File.WriteAllText(Path.Combine(Root, ".dalvara", "share.json"), "{ \"build\": \"version " + version + " release\", " +
                 "\"labels\": { \"1\": \"Urgent\", \"2\": \"Review\" }, \"sites\": { \"1\": \"London\", \"2\": \"Paris\" }, " +
                 "\"attributes\": { \"RATING\": \"INTEGER\", \"IMPORTANCE\": \"INTEGER\", \"SELECTED\": \"LOGICAL\", \"COLORS\": \"TABLE\", \"NOTE\": \"TEXT\" } }");
         }
