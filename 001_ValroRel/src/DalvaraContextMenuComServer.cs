@@ -86,7 +86,7 @@ namespace ValroRel
                 path = path + @"\\\";
             }
 
-            startInfo.FileName = $"\"{configFilePath}\\ZenreVan.exe\"";
+            startInfo.FileName = $"{configFilePath}\\ZenreVan.exe";
             startInfo.Arguments = $"\"{path}\" \"{version}\"";
             startInfo.UseShellExecute = false;
             startInfo.CreateNoWindow = true;

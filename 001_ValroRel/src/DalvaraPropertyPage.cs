@@ -107,6 +107,8 @@ namespace ValroRel
             base.OnPropertySheetOK();
             try
             {
+                // Waits for the load and any Apply save, so OK reads what they left.
+                waitForTaskCompletion();
                 // Changed metadata is read before showProgress is called, so it reflects the
                 // form's values at the moment OK was pressed.
                 var metadata = dalvaraPropertyForm.getChangedMetadata();
