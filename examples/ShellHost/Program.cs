@@ -23,7 +23,6 @@ namespace ShellHost
         [STAThread]
         static int Main(string[] args)
         {
-            Application.EnableVisualStyles();
             var paths = args.Skip(1).ToArray();
             switch (args.FirstOrDefault())
             {
@@ -41,6 +40,7 @@ namespace ShellHost
 
         static int ShowMenu(string[] paths)
         {
+            Application.EnableVisualStyles();
             var menu = new DalvaraContextMenuComServer().GetMenu(paths);
             if (menu == null)
             {
@@ -60,6 +60,7 @@ namespace ShellHost
 
         static int ShowSheet(string[] paths)
         {
+            Application.EnableVisualStyles();
             var pages = new DalvaraPropertySheetComServer().GetPages(paths);
             if (pages.Count == 0)
             {
