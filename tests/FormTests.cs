@@ -19,14 +19,14 @@ namespace Dalvara.Tests
 
         public void Dispose() => share.Dispose();
 
-        public static T Field<T>(object owner, string name) =>
+        internal static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
-        public static void Call(object owner, string name, params object[] args) =>
+        internal static void Call(object owner, string name, params object[] args) =>
             owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
 
         // Pumps the UI thread until the condition holds, as the form fills its controls there.
-        public static void PumpUntil(Func<bool> condition)
+        internal static void PumpUntil(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
             while (!condition() && watch.Elapsed.TotalSeconds < 30) Application.DoEvents();

@@ -30,7 +30,7 @@ namespace ValroRel
         readonly PathMetaDataTool tool = new PathMetaDataTool();
         PathMetadata loaded;
         bool filling;
-        Dictionary<int, IHSValue> inheritedColors = new Dictionary<int, IHSValue>(), localColors, maskedColors;
+        Dictionary<int, IHSValue> inheritedColors, localColors, maskedColors;
         HashSet<int> shownColors = new HashSet<int>();
 
         public event EventHandler<bool> onFormDirtyChangedHandler;
@@ -367,13 +367,13 @@ namespace ValroRel
                 }
                 catch (Exception e)
                 {
-                    ShowError(e);
                     OnUi(() =>
                     {
                         statusLabel.Text = e.Message;
                         editor.Enabled = true;
                         onFormDirtyChangedHandler?.Invoke(this, true);
                     });
+                    ShowError(e);
                     return Task.FromResult(0);
                 }
                 return LoadForm();
