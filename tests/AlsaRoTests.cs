@@ -126,9 +126,15 @@ namespace Dalvara.Tests
         [Fact]
         public void BooleanExpressionsAreEvaluated()
         {
-            Assert.True(tool.evaluateBooleanExpression("TRUE AND (FALSE OR NOT FALSE)", share.File));
-            Assert.False(tool.evaluateBooleanExpression("EXPRESSION(NOT TRUE)", share.File));
-            Assert.Contains("is not a boolean expression", Assert.Throws<Exception>(() => tool.evaluateBooleanExpression("5", share.File)).Message);
+            master.UpdateProperty(new RatingAttributeProperty(share.File, 4), share.File);
+            Assert.True(tool.evaluateBooleanExpression("GET_ATTRIBUTE('RATING') > 3 AND (FALSE OR NOT GET_ATTRIBUTE('RATING') * 2 - 1 <= 6)", share.File));
+            Assert.False(tool.evaluateBooleanExpression("EXPRESSION(GET_ATTRIBUTE('RATING') = 3)", share.File));
+            Assert.Contains("is not a boolean expression", Assert.Throws<Exception>(() => tool.evaluateBooleanExpression("GET_ATTRIBUTE('RATING') + 1", share.File)).Message);
+            Assert.Contains("cannot compare", Assert.Throws<Exception>(() => tool.evaluateBooleanExpression("GET_ATTRIBUTE('RATING') > '3'", share.File)).Message);
+
+            master.UpdateProperty(new BoolExprAttributeProperty(share.File, "PROMOTE", "EXPRESSION(GET_ATTRIBUTE('RATING') > 3)", true), share.File);
+            master.UpdateProperty(new RatingAttributeProperty(share.File, 2), share.File);
+            Assert.False(tool.GetPathMetadata(share.File).Promote.ExpressionValue);
         }
 
         [Fact]

@@ -204,8 +204,9 @@ namespace HsStandIn
         }
     }
 
-    // Reads tables {a, b; c, d}, 'text', numbers, TRUE/FALSE with NOT, AND, OR and parentheses,
-    // EXPRESSION(...) left unevaluated, and the names and functions of the metadata expression.
+    // Reads tables {a, b; c, d}, 'text', numbers with + - * /, comparisons of two numbers or two texts,
+    // TRUE/FALSE with NOT, AND, OR and parentheses, EXPRESSION(...) left unevaluated, and the names and
+    // functions of the metadata expression.
     public class Evaluator
     {
         readonly Share share;
@@ -285,7 +286,61 @@ namespace HsStandIn
             return value;
         }
 
-        JToken Not() => Keyword("NOT") ? !Bool(Not()) : Unary();
+        JToken Not() => Keyword("NOT") ? !Bool(Not()) : Compare();
+
+        long Integer(JToken value)
+        {
+            if (value.Type != JTokenType.Integer) throw new Exception($"not an integer: {value} in {text}");
+            return (long)value;
+        }
+
+        // One comparison of two integers or two texts: = <> < > <= >=.
+        JToken Compare()
+        {
+            var left = Sum();
+            Skip();
+            int start = pos;
+            while (pos < text.Length && "=<>".IndexOf(text[pos]) >= 0) pos++;
+            string op = text.Substring(start, pos - start);
+            if (op == "") return left;
+            var right = Sum();
+            if (left.Type != right.Type || (left.Type != JTokenType.Integer && left.Type != JTokenType.String))
+                throw new Exception($"cannot compare {left} with {right} in {text}");
+            int order = left.Type == JTokenType.Integer ? ((long)left).CompareTo((long)right) : string.CompareOrdinal((string)left, (string)right);
+            switch (op)
+            {
+                case "=": return order == 0;
+                case "<>": return order != 0;
+                case "<": return order < 0;
+                case ">": return order > 0;
+                case "<=": return order <= 0;
+                case ">=": return order >= 0;
+            }
+            pos = start;
+            throw Fail();
+        }
+
+        JToken Sum()
+        {
+            var value = Product();
+            while (true)
+            {
+                if (Eat('+')) value = Integer(value) + Integer(Product());
+                else if (Eat('-')) value = Integer(value) - Integer(Product());
+                else return value;
+            }
+        }
+
+        JToken Product()
+        {
+            var value = Unary();
+            while (true)
+            {
+                if (Eat('*')) value = Integer(value) * Integer(Unary());
+                else if (Eat('/')) value = Integer(value) / Integer(Unary());
+                else return value;
+            }
+        }
 
         JToken Unary()
         {
