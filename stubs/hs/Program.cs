@@ -4,7 +4,7 @@
  * keep-on-site participant id -> site name, attribute name -> type, the build info) and
  * .dalvara/meta.json (each path's own metadata, written by this program). Metadata set on a folder
  * is inherited by every path below it; the 'object' tables are always empty. Every answer is
- * computed from that data; it reads only the expression forms that AlsaRo sends.
+ * computed from that data; it reads the expression forms that AlsaRo sends and simple conditions.
  */
 using System;
 using System.Collections.Generic;
