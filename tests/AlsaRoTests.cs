@@ -111,6 +111,13 @@ namespace Dalvara.Tests
             Assert.Contains(new AttributeProperty<string>(share.File, "NOTE", "hi"), all);
             Assert.Contains(new AttributeProperty<string>(share.File, "SELECTED", "TRUE"), all);
             Assert.Contains(new LabelProperty(share.File, "Review", true), all);
+
+            master.UpdateProperty(new AttributeProperty<string>(share.File, "NOTE", "Ann's"), share.File);
+            master.UpdateProperty(new TagProperty<string>(share.File, "owner", "Bob's"), share.File);
+            Assert.Equal("Ann's", ((AttributeProperty<string>)MetadataPropertyExtenstions.AttributeCRUDTool.ReadProperty("NOTE", share.File)).Value);
+            Assert.Equal("Bob's", ((TagProperty<string>)MetadataPropertyExtenstions.TagCRUDTool.ReadProperty("owner", share.File)).Value);
+            master.UpdateProperty(new AttributeProperty<string>(share.File, "NOTE", null), share.File);
+            Assert.Equal("", ((AttributeProperty<string>)MetadataPropertyExtenstions.AttributeCRUDTool.ReadProperty("NOTE", share.File)).Value);
         }
 
         [Fact]

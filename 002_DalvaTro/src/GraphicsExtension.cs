@@ -7,12 +7,14 @@ namespace DalvaTro
 	{
 		public static void DrawRoundedRectangle(this Graphics g, Pen pen, RectangleF rect, float radius)
 		{
-			g.DrawPath(pen, GetRoundedRect(rect, radius));
+			using (GraphicsPath path = GetRoundedRect(rect, radius))
+				g.DrawPath(pen, path);
 		}
 
 		public static void FillRoundedRectangle(this Graphics g, Brush brush, RectangleF rect, float radius)
 		{
-			g.FillPath(brush, GetRoundedRect(rect, radius));
+			using (GraphicsPath path = GetRoundedRect(rect, radius))
+				g.FillPath(brush, path);
 		}
 	
 		private static GraphicsPath GetRoundedRect(RectangleF rect, float radius)

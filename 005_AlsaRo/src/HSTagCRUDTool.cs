@@ -73,7 +73,7 @@ namespace AlsaRo
         public override void UpdateProperty(MetadataProperty property, string filePath)
         {
             var tagProperty = (TagProperty<string>)property;
-            string expression = "'" + (tagProperty.Value ?? "") + "'";
+            string expression = "'" + (tagProperty.Value ?? "").Replace("'", "''") + "'";
             HSToolCaller.RunHSTK(" -j tag set " + QuoteArgument(tagProperty.Name) + " -e " + QuoteArgument(expression) + " " + QuoteArgument(tagProperty.FileName));
         }
 

@@ -204,9 +204,9 @@ namespace HsStandIn
         }
     }
 
-    // Reads tables {a, b; c, d}, 'text', numbers with + - * /, comparisons of two numbers or two texts,
-    // TRUE/FALSE with NOT, AND, OR and parentheses, EXPRESSION(...) left unevaluated, and the names and
-    // functions of the metadata expression.
+    // Reads tables {a, b; c, d}, 'text' ('' in it stands for '), numbers with + - * /,
+    // comparisons of two numbers or two texts, TRUE/FALSE with NOT, AND, OR and parentheses,
+    // EXPRESSION(...) left unevaluated, and the names and functions of the metadata expression.
     public class Evaluator
     {
         readonly Share share;
@@ -357,9 +357,9 @@ namespace HsStandIn
             if (char.IsDigit(text[pos])) return long.Parse(Word());
             if (text[pos] == '\'')
             {
-                int end = text.IndexOf('\'', pos + 1);
+                int end = LiteralEnd(pos);
                 if (end < 0) throw Fail();
-                string literal = text.Substring(pos + 1, end - pos - 1);
+                string literal = text.Substring(pos + 1, end - pos - 1).Replace("''", "'");
                 pos = end + 1;
                 return literal;
             }
@@ -384,6 +384,19 @@ namespace HsStandIn
             return Call(name, args);
         }
 
+        // The index of the quote that ends the text opened at start, passing over each '' (one quote in
+        // the text); -1 when none does.
+        int LiteralEnd(int start)
+        {
+            for (int i = start + 1; i < text.Length; i++)
+            {
+                if (text[i] != '\'') continue;
+                if (i + 1 < text.Length && text[i + 1] == '\'') i++;
+                else return i;
+            }
+            return -1;
+        }
+
         // The text up to the bracket that closes the one just read, which is passed over.
         string Raw(char close)
         {
@@ -391,7 +404,7 @@ namespace HsStandIn
             int start = pos, depth = 1;
             for (; pos < text.Length; pos++)
             {
-                if (text[pos] == '\'' && (pos = text.IndexOf('\'', pos + 1)) < 0) break;
+                if (text[pos] == '\'' && (pos = LiteralEnd(pos)) < 0) break;
                 if (text[pos] == open) depth++;
                 else if (text[pos] == close && --depth == 0) return text.Substring(start, pos++ - start);
             }

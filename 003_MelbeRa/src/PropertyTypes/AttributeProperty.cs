@@ -25,16 +25,16 @@ namespace MelbeRa.PropertyTypes
 
         public virtual string UpdateValueExpression()
         {
-            if (Value is string)
+            if (Value is string || typeof(T) == typeof(string))
             {
-                // Strings are quoted, so a Value of "red" yields 'red'; any other value uses its
-                // ToString, so 5 yields 5.
-                return string.Format("'{0}'", Value);
+                // Strings are quoted with each ' doubled, so a Value of "Ann's" yields 'Ann''s' and a null
+                // string yields ''; any other value uses its ToString, so 5 yields 5.
+                return string.Format("'{0}'", (Value as string)?.Replace("'", "''"));
             }
             else
             {
-                // For a reference-type T, a null Value is not a string and ends up here, where
-                // ToString throws NullReferenceException.
+                // For another reference-type T, a null Value ends up here, where ToString throws
+                // NullReferenceException.
                 return Value.ToString();
             }
         }
