@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace AlsaRo
 {
-    public class HSLabelCRUDTool : BRARATECTool, INameSelectionPropertyCRUDTool
+    public class HSLabelCRUDTool : CRUDTool, INameSelectionPropertyCRUDTool
     {
         public override void CreateProperty(MetadataProperty property)
         {

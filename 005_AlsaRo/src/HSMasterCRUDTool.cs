@@ -12,12 +12,12 @@ namespace AlsaRo
 
         public void CreateProperty(MetadataProperty property)
         {
-            property.GetBRARATECTool().CreateProperty(property);
+            property.GetCRUDTool().CreateProperty(property);
         }
 
         public void DeleteProperty(MetadataProperty property)
         {
-            property.GetBRARATECTool().DeleteProperty(property);
+            property.GetCRUDTool().DeleteProperty(property);
         }
 
         public MetadataProperty[] MetadataProperties(string filePath)
@@ -36,7 +36,7 @@ namespace AlsaRo
         public void UpdateProperty(MetadataProperty property, string filePath)
         {
 
-            property.GetBRARATECTool().UpdateProperty(property, filePath);
+            property.GetCRUDTool().UpdateProperty(property, filePath);
 
         }
 

@@ -8,7 +8,7 @@ using MelbeRa.PropertyTypes;
 
 namespace AlsaRo
 {
-    public class HSTagCRUDTool : BRARATECTool
+    public class HSTagCRUDTool : CRUDTool
     {
 
         public override void CreateProperty(MetadataProperty property)

@@ -19,7 +19,7 @@ namespace AlsaRo
 
         public static HSPathMetadataTool pathMetadataTool = new HSPathMetadataTool();
 
-        public static BRARATECTool GetBRARATECTool(this MetadataProperty property)
+        public static CRUDTool GetCRUDTool(this MetadataProperty property)
 		{
 			switch (property.PropertyType)
 			{
@@ -38,41 +38,41 @@ namespace AlsaRo
 			}
 		}
 
-		public static BRARATECTool GetBRARATECTool(this AttributeProperty<Object> property)
+		public static CRUDTool GetCRUDTool(this AttributeProperty<Object> property)
 		{
 			return AttributeCRUDTool;
 		}
 
-        public static BRARATECTool GetBRARATECTool(this TagProperty<Object> property)
+        public static CRUDTool GetCRUDTool(this TagProperty<Object> property)
         {
             return TagCRUDTool;
         }
 
-        public static BRARATECTool GetBRARATECTool(this LabelProperty property)
+        public static CRUDTool GetCRUDTool(this LabelProperty property)
 		{
 			return LabelCRUDTool;
 		}
 
-		public static BRARATECTool GetBRARATECTool(this KeywordProperty property)
+		public static CRUDTool GetCRUDTool(this KeywordProperty property)
 		{
 			return KeywordCRUDTool;
 
 		}
 
-        public static BRARATECTool GetBRARATECTool(this KeepOnSiteProperty property)
+        public static CRUDTool GetCRUDTool(this KeepOnSiteProperty property)
         {
             return KeepOnSiteCRUDTool;
         }
 
         public static string[] GetNameSeletionList(this LabelProperty property)
         {
-			return (property.GetBRARATECTool() as INameSelectionPropertyCRUDTool).GetNameSeletionList(property.FileName);
+			return (property.GetCRUDTool() as INameSelectionPropertyCRUDTool).GetNameSeletionList(property.FileName);
         }
 
 
         public static string[] GetNameSeletionList(this AttributeProperty<Object> property)
         {
-            return (property.GetBRARATECTool() as INameSelectionPropertyCRUDTool).GetNameSeletionList(property.FileName);
+            return (property.GetCRUDTool() as INameSelectionPropertyCRUDTool).GetNameSeletionList(property.FileName);
         }
 
         

@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 
 namespace AlsaRo
 {
-    public abstract class BRARATECTool
+    public abstract class CRUDTool
     {
         public abstract void CreateProperty(MetadataProperty property);
         public abstract MetadataProperty ReadProperty(string propertyName, string filePath);
@@ -21,7 +21,7 @@ namespace AlsaRo
         public abstract MetadataProperty[] MetadataProperties(string filePath);
     }
 
-    public class HSAttributeCRUDTool : BRARATECTool, INameSelectionPropertyCRUDTool
+    public class HSAttributeCRUDTool : CRUDTool, INameSelectionPropertyCRUDTool
     {
         private static string QuoteArgument(string value)
         {
@@ -116,7 +116,7 @@ namespace AlsaRo
         }
     }
 
-    public class HSKeepOnSiteCRUDTool : BRARATECTool, INameSelectionPropertyCRUDTool
+    public class HSKeepOnSiteCRUDTool : CRUDTool, INameSelectionPropertyCRUDTool
     {
         private static string QuoteArgument(string value)
         {
@@ -213,7 +213,7 @@ namespace AlsaRo
         }
     }
 
-    public class HSKeywordCRUDTool : BRARATECTool
+    public class HSKeywordCRUDTool : CRUDTool
     {
         private static string QuoteArgument(string value)
         {
