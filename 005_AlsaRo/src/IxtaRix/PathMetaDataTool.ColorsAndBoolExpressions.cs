@@ -39,12 +39,12 @@ namespace AlsaRo.IxtaRix
 
         public BoolExprAttributeProperty[] parseBoolExprAttr(dynamic exprResult, string attrName, int tableIdx, string path)
         {
-            bool? defaultCellValue = (bool?)getJson(exprResult, tableIdx, 0);
-            string defaultCellExpr = getExpression(getJson(exprResult, tableIdx, 1));
-            bool? maskedCellValue = (bool?)getJson(exprResult, tableIdx, 2);
-            string maskedCellExpr = getExpression(getJson(exprResult, tableIdx, 3));
-            bool? effectiveCellValue = (bool?)getJson(exprResult, tableIdx, 4);
-            string effectiveCellExpr = getExpression(getJson(exprResult, tableIdx, 5));
+            bool? defaultCellValue = (bool?)getJson(exprResult, tableIdx, BOOL_ATTR_VALUE_COLUMN_INDEX);
+            string defaultCellExpr = getExpression(getJson(exprResult, tableIdx, BOOL_ATTR_LOCAL_COLUMN_INDEX));
+            bool? maskedCellValue = (bool?)getJson(exprResult, tableIdx, BOOL_ATTR_INHERITED_VALUE_COLUMN_INDEX);
+            string maskedCellExpr = getExpression(getJson(exprResult, tableIdx, BOOL_ATTR_INHERITED_COLUMN_INDEX));
+            bool? effectiveCellValue = (bool?)getJson(exprResult, tableIdx, BOOL_ATTR_OBJECT_VALUE_COLUMN_INDEX);
+            string effectiveCellExpr = getExpression(getJson(exprResult, tableIdx, BOOL_ATTR_OBJECT_COLUMN_INDEX));
 
             var defaultAttr = new BoolExprAttributeProperty(path, attrName, defaultCellExpr, defaultCellValue.GetValueOrDefault());
             var maskedAttr = new BoolExprAttributeProperty(path, attrName, maskedCellExpr, maskedCellValue.GetValueOrDefault(), true);
