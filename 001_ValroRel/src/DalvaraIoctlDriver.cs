@@ -95,7 +95,7 @@ namespace ValroRel
 				ptrRequest = Marshal.AllocHGlobal(nBytes);
 				Marshal.StructureToPtr(request, ptrRequest, false);
 
-				ptrResponse = Marshal.AllocHGlobal((int)DATA_SIZE);
+				ptrResponse = Marshal.AllocHGlobal(DATA_SIZE);
 
 				if (!DeviceIoControl(handle.DangerousGetHandle(), ioctlCode, ptrRequest, (uint)nBytes, ptrResponse, (uint)DATA_SIZE, out bytesReturned, IntPtr.Zero))
 					throw new Win32Exception(Marshal.GetLastWin32Error());

@@ -46,8 +46,7 @@ namespace AlsaRo
 
         public override MetadataProperty[] MetadataProperties(string filePath)
         {
-            var properties = ReadLabelMetadata(filePath).ToArray();
-            return properties;
+            return ReadLabelMetadata(filePath).ToArray();
         }
 
         public override bool PropertyExists(string propertyName, string filePath)

@@ -66,12 +66,11 @@ namespace AlsaRo
 
 		public static string getHomeDir()
 		{
-			String homeDir = Environment.GetEnvironmentVariable("HS_HOME"); ;
+			String homeDir = Environment.GetEnvironmentVariable("HS_HOME");
 
 			if (homeDir == null)
 			{
-				string param1 = Assembly.GetExecutingAssembly().CodeBase;
-				Uri uri = new Uri(param1);
+				Uri uri = new Uri(Assembly.GetExecutingAssembly().CodeBase);
 				FileInfo info = new FileInfo(uri.LocalPath);
 				homeDir = info.Directory.FullName;
 			}

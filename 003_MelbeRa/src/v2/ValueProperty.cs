@@ -21,7 +21,7 @@ namespace MelbeRa.v2
         public bool Equals(ValueProperty<T> other)
         {
             return other != null &&
-                   base.Equals((BaseProperty)other) &&
+                   base.Equals(other) &&
                    this.Id == other.Id &&
                    this.Name == other.Name &&
                    this.Type == other.Type &&

@@ -32,9 +32,7 @@ namespace AlsaRo.IxtaRix
             dynamic expr = HstkDriver.INSTANCE.evalExpression(path, cellExpressions);
             dynamic exprResult = this.parseColors(expr);
 
-            ColorAttributeProperty colorAttributeResult = new ColorAttributeProperty(path, exprResult);
-
-            return colorAttributeResult;
+            return new ColorAttributeProperty(path, exprResult);
         }
 
         public BoolExprAttributeProperty[] parseBoolExprAttr(dynamic exprResult, string attrName, int tableIdx, string path)
@@ -49,9 +47,7 @@ namespace AlsaRo.IxtaRix
             var defaultAttr = new BoolExprAttributeProperty(path, attrName, defaultCellExpr, defaultCellValue.GetValueOrDefault());
             var maskedAttr = new BoolExprAttributeProperty(path, attrName, maskedCellExpr, maskedCellValue.GetValueOrDefault(), true);
             var fakeEffectiveAttr = new BoolExprAttributeProperty(path, attrName, effectiveCellExpr, effectiveCellValue.GetValueOrDefault(), true);
-            var results = new BoolExprAttributeProperty[] { defaultAttr, maskedAttr, fakeEffectiveAttr };
-
-            return results;
+            return new BoolExprAttributeProperty[] { defaultAttr, maskedAttr, fakeEffectiveAttr };
         }
 
         private string getExpression(dynamic exprJson)

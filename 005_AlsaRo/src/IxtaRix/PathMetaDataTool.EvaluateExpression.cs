@@ -14,14 +14,13 @@ namespace AlsaRo.IxtaRix
             dynamic result = HstkDriver.INSTANCE.evalExpression(path, expr);
             if (result is bool)
             {
-                bool evalResult = result;
-                return evalResult;
+                return result;
             }
             else
             {
                 if (result.GetType().IsValueType)
                 {
-                    throw new Exception((string)expr + " is not a boolean expression");
+                    throw new Exception(expr + " is not a boolean expression");
                 }
                 else
                 {
@@ -29,12 +28,11 @@ namespace AlsaRo.IxtaRix
                     result = HstkDriver.INSTANCE.evalExpression(path, "EVAL(EXPRESSION(" + evExpr + "))");
                     if (result is bool)
                     {
-                        bool evalResult = result;
-                        return evalResult;
+                        return result;
                     }
                     else
                     {
-                        throw new Exception((string)expr + " is not a boolean expression");
+                        throw new Exception(expr + " is not a boolean expression");
                     }
                 }
             }

@@ -15,7 +15,7 @@ namespace AlsaRo.IxtaRix
         public List<KeepOnSiteProperty> parseKeepOnSites(dynamic keepOnSiteJson, bool isInherited, IDictionary<int, string> allSites, string path)
         {
             List<KeepOnSiteProperty> ret = new List<KeepOnSiteProperty>();
-            int[] keepOnSiteIdsArray = (int[])(keepOnSiteJson[0].ToObject<int[]>());
+            int[] keepOnSiteIdsArray = keepOnSiteJson[0].ToObject<int[]>();
             foreach (int i in keepOnSiteIdsArray)
             {
                 string siteName = allSites[i];
@@ -86,7 +86,7 @@ namespace AlsaRo.IxtaRix
             }
 
             //Default (if unknown)
-            HSValue<string> defVal = new HSValue<string>(((object)applicability).ToString() ?? "");
+            HSValue<string> defVal = new HSValue<string>(applicability.ToString() ?? "");
             return new KeyValuePair<int, IHSValue>(color, defVal);
 
         }
