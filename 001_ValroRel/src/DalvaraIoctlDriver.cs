@@ -73,7 +73,7 @@ namespace ValroRel
 
 			HS_METADATA_IOCTL_REQ_CHECK request = new HS_METADATA_IOCTL_REQ_CHECK()
 			{
-				Request = 0 // Check
+				Request = (uint)IOCTL_CODES.CHECK_IS_DALVARA
 			};
 
 			IntPtr ptrRequest = IntPtr.Zero;
