@@ -79,14 +79,14 @@ namespace ValroRel
         private void launchApp()
         {
             ProcessStartInfo startInfo = new ProcessStartInfo();
-            string configFilePath = AlsaRo.HSToolCaller.getHomeDir();
+            string homeDir = AlsaRo.HSToolCaller.getHomeDir();
             string path = SelectedItemPaths.First();
             if (path.EndsWith("\\"))
             {
                 path = path + @"\\\";
             }
 
-            startInfo.FileName = $"{configFilePath}\\ZenreVan.exe";
+            startInfo.FileName = $"{homeDir}\\ZenreVan.exe";
             startInfo.Arguments = $"\"{path}\" \"{version}\"";
             startInfo.UseShellExecute = false;
             startInfo.CreateNoWindow = true;
